@@ -1,0 +1,6 @@
+namespace VALMELOR.Foundation;
+
+public interface IProgressWithCancel
+{
+    bool IsCancelled { get; }
+}

@@ -1,0 +1,4 @@
+namespace VALMELOR.Logical {
+    public interface IEntry {
+    }
+}

@@ -1,0 +1,86 @@
+using System.Data.SQLite;
+using VALMELOR.Logical.Extensions;
+using VALMELOR.Model.IO;
+
+namespace BackendTests;
+
+public class StoreTests
+{
+    [Fact]
+    public void SavedTreeLoadsBackWithEveryValueAndAModifiedChildIsUpdatedAlone()
+    {
+        string path = Files.NewStorePath();
+        Files.Save(path, Files.Tree());
+
+        var store = new Store(path);
+        var roots = store.Load();
+        var root = Assert.IsType<Node>(Assert.Single(roots));
+        Assert.Equal(("root", 1L << 40, 0.25, true, Kind.Folder), (root.Name, root.Size, root.Ratio, root.Flag, root.Kind));
+        Assert.Equal(new DateTime(2020, 5, 6, 7, 8, 9), root.Created);
+        Assert.Equal(TimeSpan.FromMinutes(3), root.Elapsed);
+        Assert.Equal(new byte[] { 1, 2, 3 }, root.Raw);
+        Assert.Equal(new[] { "a", "b" }, root.Tags);
+        Assert.Equal("blob", root.Blob.Text);
+        Assert.Equal(1, root.LoadedCount);
+        Assert.Equal(new[] { "a", "b" }, root.Children.Select(c => c.Name));
+        var grandchild = Assert.Single(root.Children[0].Children);
+        Assert.Equal("g", grandchild.Name);
+        Assert.Same(root.Children[0], grandchild.Parent);
+        Assert.Equal(1, grandchild.LoadedCount);
+        Assert.True(grandchild.IsSaved());
+
+        var b = root.Children[1];
+        b.Name = "b2";
+        b.SetModified();
+        int stored = 0;
+        store.ItemsStored += n => stored += n;
+        store.BeginWriteTransaction();
+        store.Write(root);
+        store.Write(b);
+        store.Flush();
+        store.CommitOrRollback();
+        Assert.Equal(1, stored);
+
+        var again = (Node)Assert.Single(new Store(path).Load());
+        Assert.Equal(new[] { "a", "b2" }, again.Children.Select(c => c.Name));
+    }
+
+    [Fact]
+    public void NativeObjectIsBuiltByItsFactoryAndAMissingColumnIsAdded()
+    {
+        string path = Files.NewStorePath();
+        using (var con = new SQLiteConnection("Data Source=" + path))
+        {
+            con.Open();
+            using var create = new SQLiteCommand("CREATE TABLE [BackendTests.Device](ID INT PRIMARY KEY, Parent INT, Path TEXT)", con);
+            create.ExecuteNonQuery();
+            using var insert = new SQLiteCommand("INSERT INTO [BackendTests.Device](ID, Parent, Path) VALUES(@id, NULL, @path)", con);
+            insert.Parameters.AddWithValue("@id", 9);
+            insert.Parameters.AddWithValue("@path", "/dev/sda");
+            insert.ExecuteNonQuery();
+        }
+
+        var store = new Store(path);
+        var device = Assert.IsType<Device>(Assert.Single(store.Load()));
+        Assert.Equal((9, "/dev/sda"), (device.ID, device.Path));
+        Assert.NotNull(store.GetDataTable("SELECT Label FROM [BackendTests.Device]", null, null));
+    }
+
+    [Fact]
+    public void DataIOGivesSqlAndPropertyValues()
+    {
+        var io = Assert.IsAssignableFrom<IDataIO>(ObjectIOFactory.GetIO(typeof(Note)));
+        Assert.Equal("INSERT INTO [BackendTests.Note]([ID],[Title],[Size]) VALUES(?,?,?)", io.GetInsertSQL());
+        Assert.Equal("UPDATE [BackendTests.Note] SET [ID] = ?,[Title] = ?,[Size] = ? WHERE ID = ?", io.GetUpdateSQL());
+
+        var mark = new Mark();
+        var note = new Note { ID = 1, Title = "t", Body = "b", Size = 5, Mark = mark };
+        Assert.Equal(5L, io.GetPropValue(note, "Size"));
+        var strings = new List<(string, string)>();
+        io.GetPropsValuesOfType_String(note, (n, v) => strings.Add((n, v)));
+        Assert.Equal(new[] { ("Title", "t"), ("Body", "b") }, strings);
+        var entries = new List<(string, object)>();
+        io.GetPropsValuesOfType_IEntry(note, (n, v) => entries.Add((n, v)));
+        Assert.Equal(new[] { ("Mark", (object)mark) }, entries);
+    }
+}
