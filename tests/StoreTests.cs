@@ -83,4 +83,57 @@ public class StoreTests
         io.GetPropsValuesOfType_IEntry(note, (n, v) => entries.Add((n, v)));
         Assert.Equal(new[] { ("Mark", (object)mark) }, entries);
     }
+
+    [Fact]
+    public void CancelledSaveWritesNothingAndTheSameObjectsSaveAfterwards()
+    {
+        string path = Files.NewStorePath();
+        var cancel = new Cancel { IsCancelled = true };
+        var root = Files.Tree();
+        var store = new Store(path) { SaveCtx = cancel };
+        store.BeginWriteTransaction();
+        store.Write(root);
+        store.Flush();
+        store.CommitOrRollback();
+        Assert.Empty(store.GetTables());
+        Assert.False(root.IsSaving() || root.IsSaved());
+
+        cancel.IsCancelled = false;
+        store.BeginWriteTransaction();
+        store.Write(root);
+        store.Flush();
+        store.CommitOrRollback();
+        Assert.True(root.Children[0].Children[0].IsSaved());
+        var loaded = (Node)Assert.Single(new Store(path).Load());
+        Assert.Equal("g", Assert.Single(loaded.Children[0].Children).Name);
+    }
+
+    [Fact]
+    public void SaveWithADuplicateIdRollsBackWhole()
+    {
+        string path = Files.NewStorePath();
+        Files.Save(path, Files.Tree());
+
+        var root = new Node { ID = 10, Name = "second" };
+        root.AddChild(new Node { ID = 11, Name = "fine" });
+        root.AddChild(new Node { ID = 2, Name = "duplicate" });
+        Files.Save(path, root);
+
+        Assert.All(new[] { root, root.Children[0], root.Children[1] }, n => Assert.False(n.IsSaved() || n.IsSaving()));
+        var ids = new Store(path).GetDataTable("SELECT ID FROM [BackendTests.Node] ORDER BY ID", null, null);
+        Assert.Equal(new[] { 1, 2, 3, 4 }, ids.Rows.Cast<System.Data.DataRow>().Select(r => (int)r["ID"]));
+    }
+
+    [Fact]
+    public void StoreFileCanBeLookedInto()
+    {
+        string path = Files.NewStorePath();
+        Files.Save(path, Files.Tree());
+
+        var store = new Store(path);
+        Assert.Equal(new[] { "BackendTests.Node" }, store.GetTables().Cast<string>());
+        Assert.Equal(4, store.GetDataTable("SELECT * FROM [BackendTests.Node]", null, null).Rows.Count);
+        Assert.True(store.tableIsExsit("BackendTests.Node"));
+        Assert.False(store.tableIsExsit("BackendTests.Other"));
+    }
 }

@@ -110,7 +110,7 @@ namespace VALMELOR.Model.IO {
             if (_ioThd == null) {
                 lock (_iolock) {
                     if (_ioThd == null) {
-                        _ioThd = new Thread(loop);
+                        _ioThd = new Thread(loop) { IsBackground = true };
                         _ioThd.Start();
                     }
                 }

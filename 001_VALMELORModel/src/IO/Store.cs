@@ -136,6 +136,11 @@ namespace VALMELOR.Model.IO
                 _CancelSave(_savings);
                 _savings.Clear();
                 _excs.Clear();
+                // The CREATE TABLE statements were rolled back too.
+                lock (_tableCreated)
+                {
+                    _tableCreated.Clear();
+                }
                 _tx = null;
                 return;
             }
@@ -510,6 +515,7 @@ namespace VALMELOR.Model.IO
         {
             try
             {
+                _OpenDbIfNeed();
                 DataTable dt = new DataTable();
                 using (SQLiteConnection cnn = new SQLiteConnection(_dbcon))
                 {

@@ -30,6 +30,9 @@ namespace VALMELOR.Model.SQLite {
                     if (e.ResultCode == SQLiteErrorCode.Schema) {
                         needRetry = true;
                     }
+                    else {
+                        throw;
+                    }
                 }
                 catch (Exception) {
                     throw;
@@ -47,8 +50,6 @@ namespace VALMELOR.Model.SQLite {
                     }
                 }
                 else {
-                    // Reached on success-free exits that are not schema errors, i.e. other SQLite
-                    // errors are swallowed here rather than rethrown.
                     break;
                 }
             }
