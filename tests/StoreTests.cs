@@ -13,8 +13,10 @@ public class StoreTests
         Files.Save(path, Files.Tree());
 
         var store = new Store(path);
-        var roots = store.Load();
-        var root = Assert.IsType<Node>(Assert.Single(roots));
+        int loadedEvents = 0;
+        store.ItemLoaded += _ => loadedEvents++;
+        var root = Assert.IsType<Node>(Assert.Single(store.Load()));
+        Assert.Equal(4, loadedEvents);
         Assert.Equal(("root", 1L << 40, 0.25, true, Kind.Folder), (root.Name, root.Size, root.Ratio, root.Flag, root.Kind));
         Assert.Equal(new DateTime(2020, 5, 6, 7, 8, 9), root.Created);
         Assert.Equal(TimeSpan.FromMinutes(3), root.Elapsed);

@@ -267,7 +267,8 @@ namespace VALMELOR.Model.IO
                 bool needCreateTable = false;
                 lock (_tableCreated)
                 {
-                    // The table is created only the first time a type is flushed in this Store.
+                    // The table is created the first time a type is flushed in this Store, and
+                    // again after a rollback.
                     // Posting it before the write job makes the table exist before the inserts
                     // run.
                     if (!_tableCreated.TryGetValue(objectType, out needCreateTable))
