@@ -45,6 +45,10 @@ public class StoreTests
 
         var again = (Node)Assert.Single(new Store(path).Load());
         Assert.Equal(new[] { "a", "b2" }, again.Children.Select(c => c.Name));
+
+        string notAStore = Files.NewStorePath();
+        File.WriteAllText(notAStore, new string('x', 1024));
+        Assert.Throws<SQLiteException>(() => new Store(notAStore).Load());
     }
 
     [Fact]
@@ -137,5 +141,6 @@ public class StoreTests
         Assert.Equal(4, store.GetDataTable("SELECT * FROM [BackendTests.Node]", null, null).Rows.Count);
         Assert.True(store.tableIsExsit("BackendTests.Node"));
         Assert.False(store.tableIsExsit("BackendTests.Other"));
+        Assert.Throws<SQLiteException>(() => store.GetDataTable("SELECT * FROM [BackendTests.Other]", null, null));
     }
 }

@@ -505,12 +505,13 @@ namespace VALMELOR.Model.IO
             }
             catch (Exception)
             {
+                throw;
             }
             return tables;
         }
 
         /// <summary>
-        /// Returns null on any error. The TableRowsLoaded event fires only when tables is given.
+        /// Any error reaches the caller. The TableRowsLoaded event fires only when tables is given.
         /// </summary>
         public DataTable GetDataTable(string sql, ArrayList tables, string table)
         {
@@ -536,7 +537,7 @@ namespace VALMELOR.Model.IO
             }
             catch (Exception)
             {
-                return null;
+                throw;
             }
         }
 
