@@ -275,7 +275,7 @@ unsigned char SaMediaOpen(Media *m)
     return 1;
 }
 
-int SaMediaRead(Media *m, uint64_t offset, unsigned char *buffer, int size, int *dwReadCount)
+unsigned char SaMediaRead(Media *m, uint64_t offset, unsigned char *buffer, int size, int *dwReadCount)
 {
     if (!m->fds || size < 0 || offset >= m->length)
         return 0;

@@ -53,6 +53,7 @@ internal static class SafeMedia
     /// </summary>
     [DllImport("saapi.dll")]
     // 读取指定范围范围
+    [return: MarshalAs(UnmanagedType.I1)]
     public static unsafe extern bool SaMediaRead(IntPtr media, UInt64 offset, byte* buffer, int size, ref int dwReadCount);
 
     [DllImport("saapi.dll")]
