@@ -144,6 +144,7 @@ namespace VALMELOR.Model.IO {
 
             //等待结果
             T? ret = job.Result;
+            job.Sync();
             if (job.Exc != null) {
                 throw job.Exc;
             }

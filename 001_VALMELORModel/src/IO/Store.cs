@@ -95,8 +95,9 @@ namespace VALMELOR.Model.IO
                 {
                     if (_dbcon == null)
                     {
-                        _dbcon = new SQLiteConnection("Data Source=" + _dbPath + ";Version=3;");
-                        _dbcon.Open();
+                        SQLiteConnection dbcon = new SQLiteConnection("Data Source=" + _dbPath + ";Version=3;");
+                        dbcon.Open();
+                        _dbcon = dbcon;
                     }
                 }
             }
@@ -732,14 +733,12 @@ namespace VALMELOR.Model.IO
             try
             {
                 _OpenDbIfNeed();
-                var dao = _dbcon.CreateCommand();
+                using var dao = _dbcon.CreateCommand();
                 dao.CommandText = sql;
                 dao.Parameters.AddWithValue("@name", tableName);
                 var ds = new DataSet();
-                var da = new SQLiteDataAdapter(dao);
+                using var da = new SQLiteDataAdapter(dao);
                 da.Fill(ds);
-                da.Dispose();
-                dao.Dispose();
                 if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                     return true;
             }

@@ -27,7 +27,7 @@ namespace VALMELOR.Model.SQLite {
                 catch (SQLiteException e) {
                     // A schema error means the prepared statement went stale, so a fresh command
                     // is built and tried again after a short pause.
-                    if (e.ResultCode == SQLiteErrorCode.Schema) {
+                    if (e.ResultCode == SQLiteErrorCode.Schema && tryCount < _maxTryCount) {
                         needRetry = true;
                     }
                     else {
@@ -39,8 +39,8 @@ namespace VALMELOR.Model.SQLite {
                 }
 
                 if (!succ && needRetry) {
-                    // At most 600 retries of 50 ms each, about 30 seconds; after that the loop
-                    // ends without throwing, so the caller cannot tell the work was not done.
+                    // At most 600 retries of 50 ms each, about 30 seconds; after that the schema
+                    // error is thrown.
                     if (tryCount < _maxTryCount) {
                         Thread.Sleep(50);
                         tryCount++;
