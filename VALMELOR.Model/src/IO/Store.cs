@@ -245,7 +245,7 @@ namespace VALMELOR.Model.IO
             {
                 if (o != null)
                 {
-                    (o).ClearSaving();
+                    o.ClearSaving();
                 }
             }
         }
@@ -265,14 +265,13 @@ namespace VALMELOR.Model.IO
             IDataIO identifiable = io as IDataIO;
             if (identifiable != null)
             {
-                bool needCreateTable = false;
                 lock (_tableCreated)
                 {
                     // The table is created the first time a type is flushed in this Store, and
                     // again after a rollback.
                     // Posting it before the write job makes the table exist before the inserts
                     // run.
-                    if (!_tableCreated.TryGetValue(objectType, out needCreateTable))
+                    if (!_tableCreated.ContainsKey(objectType))
                     {
                         IODisp.Get().Post(() =>
                         {
@@ -300,7 +299,7 @@ namespace VALMELOR.Model.IO
                 IODisp.Get().Post(() =>
                 {
                     // A save cancelled before the job starts writes nothing.
-                    if ((SaveCtx != null && SaveCtx.IsCancelled) == true)
+                    if (SaveCtx != null && SaveCtx.IsCancelled)
                     {
                         return;
                     }
@@ -404,7 +403,7 @@ namespace VALMELOR.Model.IO
             foreach (string tableName in tables)
             {
                 _UpgradeTableIfNeed(tableName);
-                if (LoadCtx != null && LoadCtx.IsCancelled == true)
+                if (LoadCtx != null && LoadCtx.IsCancelled)
                     break;
                 
                 string sql = "SELECT * FROM " + SQLiteTools.QuoteName(tableName);
@@ -444,9 +443,9 @@ namespace VALMELOR.Model.IO
                 foreach (var item in orders)
                 {
                     bool found = false;
-                    foreach (object obj in columns.Rows)
+                    foreach (DataRow row in columns.Rows)
                     {
-                        string columnName = (obj as DataRow)["name"] as string;
+                        string columnName = row["name"] as string;
                         if (columnName == item.Key)
                         {
                             found = true;
@@ -477,7 +476,7 @@ namespace VALMELOR.Model.IO
             List<int> ids = _LoadDb();
             foreach (int id in ids)
             {
-                if (LoadCtx != null && LoadCtx.IsCancelled == true)
+                if (LoadCtx != null && LoadCtx.IsCancelled)
                     break;
                 IData obj = GetById(id);
                 if (obj != null)
@@ -496,17 +495,10 @@ namespace VALMELOR.Model.IO
             // The missing space before ORDER is accepted by SQLite's tokenizer, because the string
             // literal ends the token.
             string sql = "SELECT name FROM sqlite_master WHERE type = 'table'ORDER BY 1";
-            try
+            DataTable dt = GetDataTable(sql, null, null);
+            foreach (DataRow row in dt.Rows)
             {
-                DataTable dt = GetDataTable(sql, null, null);
-                foreach (DataRow row in dt.Rows)
-                {
-                    tables.Add(row.ItemArray[0].ToString());
-                }
-            }
-            catch (Exception)
-            {
-                throw;
+                tables.Add(row.ItemArray[0].ToString());
             }
             return tables;
         }
@@ -516,29 +508,22 @@ namespace VALMELOR.Model.IO
         /// </summary>
         public DataTable GetDataTable(string sql, ArrayList tables, string table)
         {
-            try
+            _OpenDbIfNeed();
+            DataTable dt = new DataTable();
+            using (SQLiteConnection cnn = new SQLiteConnection(_dbcon))
             {
-                _OpenDbIfNeed();
-                DataTable dt = new DataTable();
-                using (SQLiteConnection cnn = new SQLiteConnection(_dbcon))
+                using (SQLiteCommand mycommand = new SQLiteCommand(sql, cnn))
                 {
-                    using (SQLiteCommand mycommand = new SQLiteCommand(sql, cnn))
+                    using (SQLiteDataReader reader = mycommand.ExecuteReader())
                     {
-                        using (SQLiteDataReader reader = mycommand.ExecuteReader())
+                        dt.Load(reader);
+                        if (tables != null)
                         {
-                            dt.Load(reader);
-                            if (tables != null)
-                            {
-                                TableRowsLoaded?.Invoke(tables, table, dt);
-                            }
-                            return dt;
+                            TableRowsLoaded?.Invoke(tables, table, dt);
                         }
+                        return dt;
                     }
                 }
-            }
-            catch (Exception)
-            {
-                throw;
             }
         }
 
@@ -568,7 +553,7 @@ namespace VALMELOR.Model.IO
                 throw new Exception("A non identifiable object found.");
             }
             identifiable.ID = id;
-            IObjectIO identifyper = ObjectIOFactory.GetIO(obj.GetType());
+            IObjectIO io = ObjectIOFactory.GetIO(obj.GetType());
             lock (_objects)
             {
                 // The object is cached before it is populated and its children are added, so
@@ -576,7 +561,7 @@ namespace VALMELOR.Model.IO
                 // forever.
                 _objects.Add(id, identifiable);
             }
-            identifyper.Populate(this, obj, row);
+            io.Populate(this, obj, row);
             ItemPopulated?.Invoke(obj);
             if (row.Table.Columns.Contains("Children"))
             {
@@ -590,7 +575,7 @@ namespace VALMELOR.Model.IO
                     {
                         foreach (int childId in JsonConvert.DeserializeObject<List<int>>(json))
                         {
-                            if (LoadCtx != null && LoadCtx.IsCancelled == true)
+                            if (LoadCtx != null && LoadCtx.IsCancelled)
                                 break;
                             addChild.Invoke(identifiable, new object[] { GetById(childId) });
                         }
@@ -656,15 +641,15 @@ namespace VALMELOR.Model.IO
             public string Field1 { get; set; }
         }
 
-        private readonly Dictionary<System.Type, FactoryInfo> _typeFactories = new Dictionary<Type, FactoryInfo>();
-        private readonly Dictionary<string, System.Type> _tableTypes = new Dictionary<string, Type>();
+        private readonly Dictionary<Type, FactoryInfo> _typeFactories = new Dictionary<Type, FactoryInfo>();
+        private readonly Dictionary<string, Type> _tableTypes = new Dictionary<string, Type>();
 
-        private FactoryInfo? _GetFactoryInfo(System.Type type)
+        private FactoryInfo? _GetFactoryInfo(Type type)
         {
-            FactoryInfo ii;
-            if (_typeFactories.TryGetValue(type, out ii))
+            FactoryInfo cached;
+            if (_typeFactories.TryGetValue(type, out cached))
             {
-                return ii;
+                return cached;
             }
             lock (_typeFactories)
             {
@@ -672,14 +657,14 @@ namespace VALMELOR.Model.IO
                 {
                     foreach (MethodInfo mi in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy))
                     {
-                        FactoryAttribute attributes = mi.GetCustomAttribute(typeof(FactoryAttribute)) as FactoryAttribute;
-                        if (attributes != null)
+                        FactoryAttribute attribute = mi.GetCustomAttribute(typeof(FactoryAttribute)) as FactoryAttribute;
+                        if (attribute != null)
                         {
                             var info = new FactoryInfo()
                             {
                                 Method = mi,
-                                Field0 = attributes.Field0,
-                                Field1 = attributes.Field1
+                                Field0 = attribute.Field0,
+                                Field1 = attribute.Field1
                             };
                             _typeFactories.Add(type, info);
                             return info;
@@ -687,8 +672,8 @@ namespace VALMELOR.Model.IO
                     }
                 }
             }
-            _typeFactories.TryGetValue(type, out ii);
-            return ii;
+            _typeFactories.TryGetValue(type, out cached);
+            return cached;
         }
 
         /// <summary>
@@ -710,11 +695,11 @@ namespace VALMELOR.Model.IO
                         {
                             return info.Value.Method.Invoke(null, new object[] { });
                         }
-                        else if (String.IsNullOrEmpty(info.Value.Field0) == false && String.IsNullOrEmpty(info.Value.Field1) == false)
+                        else if (!String.IsNullOrEmpty(info.Value.Field0) && !String.IsNullOrEmpty(info.Value.Field1))
                         {
                             return info.Value.Method.Invoke(null, new object[] { row[info.Value.Field0], row[info.Value.Field1] });
                         }
-                        else if (String.IsNullOrEmpty(info.Value.Field0) == false)
+                        else if (!String.IsNullOrEmpty(info.Value.Field0))
                         {
                             return info.Value.Method.Invoke(null, new object[] { row[info.Value.Field0] });
                         }
