@@ -205,21 +205,21 @@ namespace VALMELOR.Model.IO {
                 }
 
                 try {
-                    if (job is Job) {
-                        (job as Job)!.Do();
+                    if (job is Job j) {
+                        j.Do();
                     }
-                    else if (job is Action) {
-                        (job as Action)!.Invoke();
+                    else if (job is Action action) {
+                        action.Invoke();
                     }
                 }
                 catch(Exception e) {
-                    if (job is Job) {
-                        (job as Job)!.Exc = e;
+                    if (job is Job j) {
+                        j.Exc = e;
                     }
                 }
                 finally {
-                    if(job is CallbackJob) {
-                        (job as CallbackJob)!.Callback((job as CallbackJob)!);
+                    if(job is CallbackJob cbJob) {
+                        cbJob.Callback(cbJob);
                     }
                 }
             }
