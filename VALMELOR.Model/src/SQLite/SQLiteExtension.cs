@@ -34,9 +34,6 @@ namespace VALMELOR.Model.SQLite {
                         throw;
                     }
                 }
-                catch (Exception) {
-                    throw;
-                }
 
                 if (!succ && needRetry) {
                     // At most 600 retries of 50 ms each, about 30 seconds; after that the schema
@@ -58,9 +55,7 @@ namespace VALMELOR.Model.SQLite {
         public static int ExecuteCommand(this SQLiteConnection connection, string sql) {
             using SQLiteCommand command = connection.CreateCommand();
             command.CommandText = sql;
-            int ret = command.ExecuteNonQuery();
-            command.Dispose();
-            return ret;
+            return command.ExecuteNonQuery();
         }
 
         /// <summary>
