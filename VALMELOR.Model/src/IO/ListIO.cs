@@ -61,19 +61,19 @@ namespace VALMELOR.Model.IO {
             if (strJarr != null) {
                 MethodInfo? add = obj.GetType().GetMethod("Add");
                 if (add != null) {
-                    bool isList = false;
+                    bool isDataList = false;
                     var typeArr = obj.GetType().GetGenericArguments();
                     // Only the first generic argument is checked; if it is an IData type, each
                     // JSON element is read as an ID and resolved through storage.GetById.
                     if(typeArr != null && typeArr.Length > 0 && typeof(IData).IsAssignableFrom( typeArr[0])) {
-                        isList = true;
+                        isDataList = true;
                     }
 
                     // Elements come back as JSON values (numbers as long, objects as JToken), so
                     // Add must accept those for lists of non-IData types.
                     IList<object>? jarr = JsonConvert.DeserializeObject<IList<object>>(strJarr);
                     foreach (object jobj in jarr) {
-                        if(isList) {
+                        if(isDataList) {
                             add.Invoke(obj, new object[]{ storage.GetById(Convert.ToInt32(jobj)) });
                         }
                         else {
